@@ -228,14 +228,14 @@ namespace InstallationAssistant
         }
 
         /// <summary>
-        /// The runtime calls this when it cannot find an assembly. A name containing Ionic.Zip or
-        /// TaskScheduler is served from the embedded copy of that DLL, and returning null for any
+        /// The runtime calls this when it cannot find an assembly. A name containing Ionic.Zip (the
+        /// zip library's assembly is named DotNetZip) or TaskScheduler is served from the embedded copy of that DLL, and returning null for any
         /// other name lets the load fail as usual. Main attaches it first so that it is in place
         /// before either library is needed.
         /// </summary>
         private static Assembly CurrentDomain_AssemblyResolve(Object sender, ResolveEventArgs args)
         {
-            if (args.Name.Contains("Ionic.Zip"))
+            if (args.Name.Contains("Ionic.Zip") || args.Name.Contains("DotNetZip"))
             {
                 return ResourceDll.ResourceAssembly.LoadDll("InstallationAssistant.EmbeddedResources.Dlls.Ionic.Zip.dll");
             }

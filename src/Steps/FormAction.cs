@@ -801,7 +801,7 @@ namespace InstallationAssistant.Steps
         {
             get
             {
-                if (SelectedInstallMode == Program.InstallMode.Passive)
+                if (SelectedInstallMode == Program.InstallMode.Express)
                 {
                     return string.Format("silent /l:{0} langbase", Tool.Language.Convert.ToMsiLanguageCodeString(Tool.Language.OSLanguage));
                 }
@@ -913,7 +913,7 @@ namespace InstallationAssistant.Steps
                     }
                 }
             }
-            else if (SelectedInstallMode == Program.InstallMode.Passive)
+            else if (SelectedInstallMode == Program.InstallMode.Express)
             {
                 if (driveTemp.Name == driveCache.Name && driveTemp.Name == driveProgramFile.Name && driveCache.Name == driveProgramFile.Name)
                 {

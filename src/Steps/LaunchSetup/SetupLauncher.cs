@@ -1,7 +1,7 @@
 /*
  * Starts an installer process on a BackgroundWorker and turns its progress into LaunchStep
  * percentages and a final LaunchFinished exit code. Launch waits on a shared semaphore and starts
- * the process. In ExecuteAutorunAndCheckOrCreateProfile mode it also creates a pipe server whose
+ * the process. In Express mode it also creates a pipe server whose
  * messages are read on a separate thread and mapped to percentages by PipeMessageArrived, then
  * waits for the process to exit. During the next-to-last installer step a timer moves the bar on
  * its own. RunWorkerCompleted disconnects the pipe, stops the timer and reports the exit code,
@@ -38,7 +38,7 @@ namespace InstallationAssistant.Steps.LaunchSetup
     {
         private BackgroundWorker _worker;
         /// <summary>
-        /// Created only in ExecuteAutorunAndCheckOrCreateProfile mode; in other modes it stays
+        /// Created only in Express mode; in other modes it stays
         /// null, which PipeCommunication and both disconnect calls check for.
         /// </summary>
         private PipeCommunication _pipe;
@@ -62,7 +62,7 @@ namespace InstallationAssistant.Steps.LaunchSetup
 
         /// <summary>
         /// Starts at Finished, so a run that never reads the process exit code, as in any mode but
-        /// ExecuteAutorunAndCheckOrCreateProfile, reports success unless an exception or a missing
+        /// Express, reports success unless an exception or a missing
         /// setup file sets Error.
         /// </summary>
         public int ExitCode = Autorun_Return_Codes.Finished; // some OK state to run
@@ -123,7 +123,7 @@ namespace InstallationAssistant.Steps.LaunchSetup
                   return;
               }//if
 
-              if (_SelectedInstallMode == Program.InstallMode.ExecuteAutorunAndCheckOrCreateProfile)
+              if (_SelectedInstallMode == Program.InstallMode.Express)
               {
                 // The handlers are attached here, before the separate thread started below calls
                 // Connect and Listen.
@@ -147,7 +147,7 @@ namespace InstallationAssistant.Steps.LaunchSetup
                   // Only this mode waits for the installer and reads its exit code. In other modes
                   // the worker completes right after Process.Start, and the thread started above
                   // finds _pipe null and only logs.
-                  if (_SelectedInstallMode == Program.InstallMode.ExecuteAutorunAndCheckOrCreateProfile)
+                  if (_SelectedInstallMode == Program.InstallMode.Express)
                   // Wait, because we starts all cleaner after we start the installer.
                   // Until installer and the pipechat raises its really start we wait here.
                   // After installer closing delete that files, what was created and/or downloaded

@@ -108,7 +108,7 @@ namespace InstallationAssistant.Steps.Welcome
         /// <param name="e"></param>
         private void navigationPanel1_NavigationButtonClicked(object sender, Controls.NavigationPanel.ButtonClickedEventArgs e)
         {
-            if (e.ButtonType == Controls.NavigationPanel.Buttons.Next)
+            if (e.ButtonType == NavigationPanel.Buttons.Next)
             {
                 Log.WriteInfo(@"Next button was clicked on Welcome dialog.");
 
@@ -117,7 +117,7 @@ namespace InstallationAssistant.Steps.Welcome
                 this.UserAction = DialogResult.OK;
                 this.Close();
             }
-            else if (e.ButtonType == Controls.NavigationPanel.Buttons.Cancel)
+            else if (e.ButtonType == NavigationPanel.Buttons.Cancel)
             {
                 Log.WriteInfo(@"Cancel button was clicked on Welcome dialog.");
                 
