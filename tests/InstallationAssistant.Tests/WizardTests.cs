@@ -1,0 +1,123 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using InstallationAssistant.Steps;
+using InstallationAssistant.Tool;
+using Microsoft.Win32;
+using NUnit.Framework;
+
+namespace InstallationAssistant.Tests
+{
+    [TestFixture, Apartment(System.Threading.ApartmentState.STA), NonParallelizable]
+    public class WizardTests
+    {
+        const string ProductKey = @"HKEY_LOCAL_MACHINE\SOFTWARE\Normenex\PDF\V1";
+
+        [SetUp]
+        public void ClearProductKey()
+        {
+            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Normenex", false);
+        }
+
+        [Test]
+        public void ExpressRunInstallsThroughThePipeWritesTheRegistryLaunchesAndCleansUp()
+        {
+            Stand.StartServer();
+            using (Answerer answerer = new Answerer(form => false))
+            {
+                Stand.RunMain();
+                Assert.That(answerer.Seen, Is.EqualTo(new[] { "FormInitialization", "FormWelcome", "FormAction", "FormFinish" }));
+            }
+
+            string log = Stand.ReadLog();
+            StringAssert.Contains("[INFO] Application started", log.Split('\n')[0], "the log was cleaned at start");
+            StringAssert.Contains("PipeMessageArrived: 'STEPS=20'", log);
+            StringAssert.Contains("PipeMessageArrived: 'FINISH'", log);
+            StringAssert.Contains("The action state is Ready", log);
+            StringAssert.Contains("FormFinish' dialog (Success)", log);
+            // The task scheduler is reached; under Mono it throws and the launch is logged as failed.
+            StringAssert.Contains("Launching the App.", log);
+            StringAssert.Contains("TaskService", log);
+
+            Assert.That(Registry.GetValue(ProductKey, "ShowEULA", null), Is.EqualTo(1));
+            string cache = (string)Registry.GetValue(ProductKey, "DownloadCache", null);
+            Assert.That(File.Exists(Path.Combine(cache, "setup.exe")), "the unpacked setup stays as the download cache");
+            Assert.That(File.Exists(Path.Combine(cache, "System32", "LanguagePack", "langpack_eng.lp")));
+
+            string downloadFolder = Regex.Match(log, @"-> '(.*)[/\\]setupinfo.xml'").Groups[1].Value;
+            Assert.That(Directory.Exists(downloadFolder), Is.False, "the downloads are cleaned up");
+            StringAssert.EndsWith("Application finished" + Environment.NewLine, log);
+        }
+
+        [Test]
+        public void ExpressRunThatNeedsARebootEndsInTheRebootFinishStep()
+        {
+            Stand.StartServer("--reboot");
+            bool rebootOffered = false;
+            using (new Answerer(form =>
+            {
+                if (form is Steps.Welcome.FormFinish)
+                    rebootOffered = Answerer.Find<CheckBox>(form, "checkBoxReboot").Visible;
+                return false;
+            }))
+            {
+                Stand.RunMain();
+            }
+
+            string log = Stand.ReadLog();
+            StringAssert.Contains("The action state is ReadyReboot", log);
+            Assert.That(rebootOffered);
+            StringAssert.DoesNotContain("Restarting the OS.", log);
+            Assert.That(Registry.GetValue(ProductKey, "ShowEULA", null), Is.EqualTo(1));
+        }
+
+        [Test]
+        public void CustomRunStartsTheInteractiveSetupWithoutFinishStep()
+        {
+            Stand.StartServer();
+            using (Answerer answerer = new Answerer(form =>
+            {
+                if (form is Steps.Welcome.FormWelcome && Answerer.Find<RadioButton>(form, "radioButtonCustom").Checked == false)
+                {
+                    form.BeginInvoke(new MethodInvoker(() => Answerer.Find<RadioButton>(form, "radioButtonCustom").Checked = true));
+                    return null;
+                }
+                return false;
+            }))
+            {
+                Stand.RunMain();
+                Assert.That(answerer.Seen, Does.Not.Contain("FormFinish"));
+            }
+
+            string log = Stand.ReadLog();
+            StringAssert.Contains("CmdLine: '/l:1033 langbase'", log);
+            StringAssert.Contains("No piping. Maybe it is custom mode.", log);
+            StringAssert.Contains("The action state is Ready", log);
+        }
+
+        [Test]
+        public void CancelInTheActionStepAsksFirst()
+        {
+            FormAction._closingSemaphore = new System.Threading.Semaphore(1, 1);
+            // Information not collected: the step waits at Starting.
+            FormAction formAction = new FormAction { downloadSetupResources = new Steps.Download.DownloadSetupResources() };
+            int questions = 0;
+            using (Answerer answerer = new Answerer(form =>
+            {
+                if (form is FormAction)
+                    return Answerer.Click(form, "Cancel");
+                if (++questions == 1)
+                    return Answerer.Click(form, "No") && Answerer.Click(formAction, "Cancel");
+                return false;
+            }))
+            {
+                formAction.ShowDialog();
+            }
+
+            Assert.That(questions, Is.EqualTo(2));
+            Assert.That(formAction.ActionState, Is.EqualTo(FormAction.ActionStates.Cancelled));
+        }
+    }
+}
