@@ -183,7 +183,10 @@ namespace InstallationAssistant.Tests
             Thread thread = new Thread(swapImages.Start);
             thread.Start();
             for (int i = 0; i < 200 && shown.Count < 3; i++)
+            {
+                Application.DoEvents();
                 Thread.Sleep(50);
+            }
             thread.Abort();
 
             Assert.That(shown.Take(3).Select(e => Path.GetFileName(e.PictureInfo.Location.Local)), Is.EqualTo(new[] { "ad1.png", "ad2.png", "ad1.png" }));

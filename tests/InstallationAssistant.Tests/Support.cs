@@ -142,7 +142,8 @@ namespace InstallationAssistant.Tests
                     }
                     catch (Exception ex)
                     {
-                            }
+                        Console.WriteLine("Answerer: " + ex.Message);
+                    }
                 }
             };
             _timer.Start();

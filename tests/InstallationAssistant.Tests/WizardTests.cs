@@ -44,7 +44,8 @@ namespace InstallationAssistant.Tests
             Assert.That(Registry.GetValue(ProductKey, "ShowEULA", null), Is.EqualTo(1));
             string cache = (string)Registry.GetValue(ProductKey, "DownloadCache", null);
             Assert.That(File.Exists(Path.Combine(cache, "setup.exe")), "the unpacked setup stays as the download cache");
-            Assert.That(File.Exists(Path.Combine(cache, "System32", "LanguagePack", "langpack_eng.lp")));
+            // Installer joins the LanguagePack folder and the file name with a backslash: on Linux that is one file name.
+            Assert.That(Directory.EnumerateFiles(Path.Combine(cache, "System32"), "*langpack_eng.lp", SearchOption.AllDirectories).Any());
 
             string downloadFolder = Regex.Match(log, @"-> '(.*)[/\\]setupinfo.xml'").Groups[1].Value;
             Assert.That(Directory.Exists(downloadFolder), Is.False, "the downloads are cleaned up");
@@ -103,14 +104,17 @@ namespace InstallationAssistant.Tests
             FormAction._closingSemaphore = new System.Threading.Semaphore(1, 1);
             // Information not collected: the step waits at Starting.
             FormAction formAction = new FormAction { downloadSetupResources = new Steps.Download.DownloadSetupResources() };
-            int questions = 0;
+            int questions = 0, cancels = 0;
             using (Answerer answerer = new Answerer(form =>
             {
                 if (form is FormAction)
-                    return Answerer.Click(form, "Cancel");
-                if (++questions == 1)
-                    return Answerer.Click(form, "No") && Answerer.Click(formAction, "Cancel");
-                return false;
+                {
+                    // Cancel again once the first question got its No.
+                    if (cancels == questions && cancels < 2 && Answerer.Click(form, "Cancel"))
+                        cancels++;
+                    return null;
+                }
+                return ++questions == 1 ? Answerer.Click(form, "No") : false;
             }))
             {
                 formAction.ShowDialog();
