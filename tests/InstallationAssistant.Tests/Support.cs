@@ -22,7 +22,7 @@ namespace InstallationAssistant.Tests
         public void Start()
         {
             // The registry of the test run (and of the setup stand-in it starts) stays in the build folder.
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(TestContext.CurrentContext.WorkDirectory, "registry"));
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(TestContext.CurrentContext.TestDirectory, "registry"));
             // Program.Main's first step: the libraries come from the app's embedded copies.
             MethodInfo handler = typeof(Program).GetMethod("CurrentDomain_AssemblyResolve", BindingFlags.NonPublic | BindingFlags.Static);
             AppDomain.CurrentDomain.AssemblyResolve += (ResolveEventHandler)Delegate.CreateDelegate(typeof(ResolveEventHandler), handler);
