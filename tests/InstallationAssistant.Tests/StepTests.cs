@@ -166,9 +166,10 @@ namespace InstallationAssistant.Tests
             Answerer.Find<CheckBox>(formFinish, "checkBoxReboot").Checked = true;
 
             Assert.That(Answerer.Find<CheckBox>(formFinish, "checkBoxLaunchApp").Visible, Is.EqualTo(launch));
-            Assert.That(formFinish.Reboot, Is.EqualTo(reboot));
             Assert.That(Answerer.Find<Control>(formFinish, "successLabel").Visible, Is.EqualTo(state != FormFinish.FinishStates.Error));
             formFinish.Close();
+            // Program reads Reboot once the dialog has closed.
+            Assert.That(formFinish.Reboot, Is.EqualTo(reboot));
         }
 
         [Test]

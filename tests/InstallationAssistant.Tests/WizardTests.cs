@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -52,25 +53,43 @@ namespace InstallationAssistant.Tests
             StringAssert.EndsWith("Application finished" + Environment.NewLine, log);
         }
 
-        [Test]
-        public void ExpressRunThatNeedsARebootEndsInTheRebootFinishStep()
+        [TestCase(true)]
+        [TestCase(false)]
+        public void ExpressRunThatNeedsARebootRestartsOnlyWhenAsked(bool restart)
         {
+            // A shutdown that only records its arguments comes first on PATH.
+            string bin = Path.Combine(TestContext.CurrentContext.WorkDirectory, "shutdown-recorder");
+            string record = Path.Combine(bin, "called");
+            Directory.CreateDirectory(bin);
+            File.Delete(record);
+            File.WriteAllText(Path.Combine(bin, "shutdown"), "#!/bin/sh\necho \"$@\" > '" + record + "'\n");
+            Process.Start("chmod", "+x " + Path.Combine(bin, "shutdown")).WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+
             Stand.StartServer("--reboot");
             bool rebootOffered = false;
             using (new Answerer(form =>
             {
                 if (form is Steps.Welcome.FormFinish)
+                {
                     rebootOffered = Answerer.Find<CheckBox>(form, "checkBoxReboot").Visible;
+                    Answerer.Find<CheckBox>(form, "checkBoxReboot").Checked = restart;
+                }
                 return false;
             }))
             {
                 Stand.RunMain();
             }
+            Environment.SetEnvironmentVariable("PATH", path);
+            for (int i = 0; i < 50 && restart && !File.Exists(record); i++)
+                System.Threading.Thread.Sleep(100);
 
             string log = Stand.ReadLog();
             StringAssert.Contains("The action state is ReadyReboot", log);
             Assert.That(rebootOffered);
-            StringAssert.DoesNotContain("Restarting the OS.", log);
+            Assert.That(log.Contains("Restarting the OS."), Is.EqualTo(restart));
+            Assert.That(File.Exists(record) ? File.ReadAllText(record).Trim() : null, Is.EqualTo(restart ? "-r now" : null));
             Assert.That(Registry.GetValue(ProductKey, "ShowEULA", null), Is.EqualTo(1));
         }
 

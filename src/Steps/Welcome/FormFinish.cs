@@ -28,9 +28,9 @@ namespace InstallationAssistant.Steps.Welcome
 
     public bool Reboot
     {
-      // True only when the reboot box is both visible and checked, which FormFinish_Load allows
-      // only for SuccessReboot.
-      get { return checkBoxReboot.Visible == true && checkBoxReboot.Checked; }
+      // True only for SuccessReboot, the one state whose reboot box FormFinish_Load shows, with the
+      // box checked; read after the dialog has closed.
+      get { return FinishState == FinishStates.SuccessReboot && checkBoxReboot.Checked; }
     }
 
     private void FormFinish_Load(object sender, EventArgs e)
