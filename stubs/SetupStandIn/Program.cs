@@ -4,7 +4,8 @@
  * named pipe and reports STEPS=n, STEP=1..n and FINISH; in both modes it installs a placeholder
  * program (InstallPath\bin\NormenexPDF.exe), records it under the product's HKLM key (Installed
  * "1", InstallPath) and exits with the code in setup.ini beside it (exitcode=1 finished,
- * exitcode=100 reboot required; 1 when absent).
+ * exitcode=100 reboot required; 1 when absent). Started as that placeholder program, it writes
+ * "NormenexPDF started" and exits with 0.
  */
 using System;
 using System.IO;
@@ -22,6 +23,12 @@ namespace SetupStandIn
 
         public static int Main(string[] args)
         {
+            if (Path.GetFileName(typeof(Program).Assembly.Location).Equals("NormenexPDF.exe", StringComparison.OrdinalIgnoreCase))
+            {
+                Console.WriteLine("NormenexPDF started");
+                return 0;
+            }
+
             string folder = AppDomain.CurrentDomain.BaseDirectory;
             bool silent = args.Any(a => a.Equals("silent", StringComparison.OrdinalIgnoreCase));
 

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using InstallationAssistant.Steps;
@@ -16,6 +17,11 @@ namespace InstallationAssistant.Tests
     {
         const string ProductKey = @"HKEY_LOCAL_MACHINE\SOFTWARE\Normenex\PDF\V1";
 
+        [DllImport("libc")] static extern int dup(int fd);
+        [DllImport("libc")] static extern int dup2(int fd, int fd2);
+        [DllImport("libc")] static extern int open(string path, int flags, int mode);
+        [DllImport("libc")] static extern int close(int fd);
+
         [SetUp]
         public void ClearProductKey()
         {
@@ -26,11 +32,21 @@ namespace InstallationAssistant.Tests
         public void ExpressRunInstallsThroughThePipeWritesTheRegistryLaunchesAndCleansUp()
         {
             Stand.StartServer();
+            // The launched program writes to the standard output it inherits: catch it in a file.
+            string output = Path.Combine(TestContext.CurrentContext.WorkDirectory, "launched-output");
+            int standardOutput = dup(1);
+            int file = open(output, 0x241 /* O_WRONLY | O_CREAT | O_TRUNC */, 0x1a4);
+            dup2(file, 1);
             using (Answerer answerer = new Answerer(form => false))
             {
                 Stand.RunMain();
                 Assert.That(answerer.Seen, Is.EqualTo(new[] { "FormInitialization", "FormWelcome", "FormAction", "FormFinish" }));
             }
+            for (int i = 0; i < 100 && !File.ReadAllText(output).Contains("NormenexPDF started"); i++)
+                System.Threading.Thread.Sleep(100);
+            dup2(standardOutput, 1);
+            close(file);
+            StringAssert.Contains("NormenexPDF started", File.ReadAllText(output), "the installed program was started");
 
             string log = Stand.ReadLog();
             StringAssert.Contains("[INFO] Application started", log.Split('\n')[0], "the log was cleaned at start");
@@ -38,9 +54,8 @@ namespace InstallationAssistant.Tests
             StringAssert.Contains("PipeMessageArrived: 'FINISH'", log);
             StringAssert.Contains("The action state is Ready", log);
             StringAssert.Contains("FormFinish' dialog (Success)", log);
-            // The task scheduler is reached; under Mono it throws and the launch is logged as failed.
             StringAssert.Contains("Launching the App.", log);
-            StringAssert.Contains("TaskService", log);
+            StringAssert.DoesNotContain("TaskScheduler", log);
 
             Assert.That(Registry.GetValue(ProductKey, "ShowEULA", null), Is.EqualTo(1));
             string cache = (string)Registry.GetValue(ProductKey, "DownloadCache", null);
