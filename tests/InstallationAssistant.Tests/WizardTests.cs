@@ -33,7 +33,7 @@ namespace InstallationAssistant.Tests
         {
             Stand.StartServer();
             // The launched program writes to the standard output it inherits: catch it in a file.
-            string output = Path.Combine(TestContext.CurrentContext.WorkDirectory, "launched-output");
+            string output = Path.Combine(TestContext.CurrentContext.TestDirectory, "launched-output");
             int standardOutput = dup(1);
             int file = open(output, 0x241 /* O_WRONLY | O_CREAT | O_TRUNC */, 0x1a4);
             dup2(file, 1);
@@ -73,7 +73,7 @@ namespace InstallationAssistant.Tests
         public void ExpressRunThatNeedsARebootRestartsOnlyWhenAsked(bool restart)
         {
             // A shutdown that only records its arguments comes first on PATH.
-            string bin = Path.Combine(TestContext.CurrentContext.WorkDirectory, "shutdown-recorder");
+            string bin = Path.Combine(TestContext.CurrentContext.TestDirectory, "shutdown-recorder");
             string record = Path.Combine(bin, "called");
             Directory.CreateDirectory(bin);
             File.Delete(record);
