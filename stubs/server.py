@@ -27,12 +27,13 @@ LANGUAGES = ('eng', 'deu', 'fra')
 
 
 def png(width, height, rgb):
-    raw = b''.join(b'\x00' + bytes(rgb) * width for _ in range(height))
+    # RGBA (colour type 6): Mono's forms draw 24-bit images beside a ProgressBar as nothing.
+    raw = b''.join(b'\x00' + bytes(rgb + (255,)) * width for _ in range(height))
 
     def chunk(kind, data):
         return struct.pack('>I', len(data)) + kind + data + struct.pack('>I', zlib.crc32(kind + data) & 0xffffffff)
 
-    return (b'\x89PNG\r\n\x1a\n' + chunk(b'IHDR', struct.pack('>IIBBBBB', width, height, 8, 2, 0, 0, 0))
+    return (b'\x89PNG\r\n\x1a\n' + chunk(b'IHDR', struct.pack('>IIBBBBB', width, height, 8, 6, 0, 0, 0))
             + chunk(b'IDAT', zlib.compress(raw, 9)) + chunk(b'IEND', b''))
 
 
