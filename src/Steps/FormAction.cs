@@ -164,6 +164,8 @@ namespace InstallationAssistant.Steps
 
                 StopInstallerDownloader();
 
+                StopLanguagePackDownloader();
+
                 StopSwapImagesThread();
 
                 StopUnpacking();

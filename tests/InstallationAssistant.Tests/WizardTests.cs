@@ -157,5 +157,44 @@ namespace InstallationAssistant.Tests
             Assert.That(questions, Is.EqualTo(2));
             Assert.That(formAction.ActionState, Is.EqualTo(FormAction.ActionStates.Cancelled));
         }
+
+        [Test]
+        public void CancelWhileTheLanguagePackDownloadsStopsTheDownload()
+        {
+            Stand.StartServer();
+            FormInitialization formInitialization = new FormInitialization();
+            using (new Answerer(form => false))
+                formInitialization.ShowDialog();
+            // The language pack comes from a server that answers only once the step has closed.
+            System.Net.Sockets.TcpListener languagePackServer = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            languagePackServer.Start();
+            formInitialization.downloadSetupResources.AssistantInfo.LanguagePackFile.Location.Server =
+                "http://127.0.0.1:" + ((System.Net.IPEndPoint)languagePackServer.LocalEndpoint).Port + "/langpack_eng.lp";
+
+            FormAction._closingSemaphore = new System.Threading.Semaphore(1, 1);
+            FormAction formAction = new FormAction { downloadSetupResources = formInitialization.downloadSetupResources };
+            File.WriteAllText(Tool.Logging.Log.LogFile, "");
+            using (new Answerer(form => form is FormAction
+                ? (formAction.ActionState == FormAction.ActionStates.LanguagePackDownloading && Answerer.Click(form, "Cancel")) ? true : (bool?)null
+                : false))
+            {
+                formAction.ShowDialog();
+            }
+            if (languagePackServer.Pending())
+                using (System.Net.Sockets.TcpClient client = languagePackServer.AcceptTcpClient())
+                {
+                    byte[] answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Length: 4\r\n\r\nlate");
+                    try { client.GetStream().Write(answer, 0, answer.Length); } catch (IOException) { }
+                }
+            for (int i = 0; i < 30; i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(100);
+            }
+            languagePackServer.Stop();
+
+            Assert.That(formAction.ActionState, Is.EqualTo(FormAction.ActionStates.Cancelled));
+            StringAssert.DoesNotContain("LaunchInstaller", Stand.ReadLog(), "the setup is not started after the cancel");
+        }
     }
 }
