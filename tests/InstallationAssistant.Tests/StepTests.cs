@@ -168,8 +168,9 @@ namespace InstallationAssistant.Tests
             Assert.That(Answerer.Find<CheckBox>(formFinish, "checkBoxLaunchApp").Visible, Is.EqualTo(launch));
             Assert.That(Answerer.Find<Control>(formFinish, "successLabel").Visible, Is.EqualTo(state != FormFinish.FinishStates.Error));
             formFinish.Close();
-            // Program reads Reboot once the dialog has closed.
+            // Program reads Reboot and LaunchApp once the dialog has closed.
             Assert.That(formFinish.Reboot, Is.EqualTo(reboot));
+            Assert.That(formFinish.LaunchApp, Is.EqualTo(launch));
         }
 
         [Test]

@@ -23,7 +23,9 @@ namespace InstallationAssistant.Steps.Welcome
 
     public bool LaunchApp
     {
-      get { return checkBoxLaunchApp.Checked; }
+      // True only for Success, the one state whose launch box FormFinish_Load shows, with the box
+      // checked.
+      get { return FinishState == FinishStates.Success && checkBoxLaunchApp.Checked; }
     }//LaunchApp
 
     public bool Reboot
