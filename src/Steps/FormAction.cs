@@ -392,15 +392,17 @@ namespace InstallationAssistant.Steps
                 if (e.Picture != null)
                 { image = e.Picture; }
                 else
-                { image = Image.FromFile(e.PictureInfo.Location.Local); }
+                { image = Image.FromStream(new MemoryStream(File.ReadAllBytes(e.PictureInfo.Location.Local))); }
 
                 try
                 {
                     foreach (Information.AssistantInfo.TextInfo textInfo in e.PictureInfo.Texts)
                     {
-                        Font font = new Font(pictureBoxAD.Parent.Font.FontFamily, (float)textInfo.FontSize);
-                        SolidBrush brush = new SolidBrush(textInfo.Color);
-                        WriteADText(textInfo.Text, image, brush, font, textInfo.X, textInfo.Y);
+                        using (Font font = new Font(pictureBoxAD.Parent.Font.FontFamily, (float)textInfo.FontSize))
+                        using (SolidBrush brush = new SolidBrush(textInfo.Color))
+                        {
+                            WriteADText(textInfo.Text, image, brush, font, textInfo.X, textInfo.Y);
+                        }
                     }
                 }
                 catch
@@ -408,7 +410,10 @@ namespace InstallationAssistant.Steps
                     Log.WriteWarning("Unable to write the text to the image: '{0}'.", e.PictureInfo.Location.Local);
                 }
 
+                Image previous = pictureBoxAD.Image;
                 pictureBoxAD.Image = image;
+                if (previous != null)
+                { previous.Dispose(); }
 
             }
             catch
@@ -421,10 +426,11 @@ namespace InstallationAssistant.Steps
         {
             try
             {
-                Font font = new Font(pictureBoxAD.Parent.Font.FontFamily, 30f);
-                SolidBrush brush = new SolidBrush(ColorTranslator.FromHtml("#871799"));
-
-                WriteADText(Properties.Resources.String_ADDefault_Line1, pictureBoxAD.Image, brush, font, -1F, Convert.ToSingle(120));
+                using (Font font = new Font(pictureBoxAD.Parent.Font.FontFamily, 30f))
+                using (SolidBrush brush = new SolidBrush(ColorTranslator.FromHtml("#871799")))
+                {
+                    WriteADText(Properties.Resources.String_ADDefault_Line1, pictureBoxAD.Image, brush, font, -1F, Convert.ToSingle(120));
+                }
             }
             catch
             {
@@ -456,6 +462,7 @@ namespace InstallationAssistant.Steps
 
                     PointF point = new PointF(posX, posY);
                     graphics.DrawString(text, font, brush, point);
+                    font.Dispose();
                 }
             }
             catch

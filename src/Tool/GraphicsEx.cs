@@ -44,6 +44,8 @@ namespace InstallationAssistant.Tool
                 do
                 {
                     fontSize--;
+                    if (font != null)
+                        font.Dispose();
                     font = new Font(originalFont.FontFamily, fontSize);
 
                     actualTextWidth = graphics.MeasureString(text, font).Width;
@@ -53,7 +55,8 @@ namespace InstallationAssistant.Tool
 
                 if (font != null)
                 {
-                    font = new Font(font.FontFamily, fontSize / displayScale);
+                    font.Dispose();
+                    font = new Font(originalFont.FontFamily, fontSize / displayScale);
 
                     Log.WriteWarning("ReCalculateFont. New font size='{0}'", font.Size);
 

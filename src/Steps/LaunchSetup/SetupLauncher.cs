@@ -86,8 +86,8 @@ namespace InstallationAssistant.Steps.LaunchSetup
           _worker.WorkerReportsProgress = true;
           _worker.ProgressChanged += (sender, eventargs) =>
           {
-            // Values of 100 or more become 100 and lower values pass through; for example STEP=20
-            // reports 100.
+            // Values of 100 or more become 100 and lower values pass through; for example the last
+            // STEP reports 100.
             int percent = 100;
 
             if (eventargs.ProgressPercentage < 100)
@@ -162,6 +162,7 @@ namespace InstallationAssistant.Steps.LaunchSetup
                     ExitCode = autorunProc.ExitCode;
                     Log.WriteInfo("SetupLauncher Autorun ExitCode={0}", ExitCode);
                   }//if; wait
+                  autorunProc.Dispose();
             }//try
 	          catch
             {
@@ -227,7 +228,7 @@ namespace InstallationAssistant.Steps.LaunchSetup
         }//PipeCommunication
 
         /// <summary>
-        /// "STEPS=n" sets the total and reports 0, "STEP=k" reports 5*k percent and "FINISH"
+        /// "STEPS=n" sets the total and reports 0, "STEP=k" reports 100*k/n percent and "FINISH"
         /// reports 100; any other text, and any number that fails to parse, is ignored.
         /// </summary>
         public void PipeMessageArrived(object sender, PipeCommunication.MessageArrivedEventArgs e)
@@ -252,9 +253,9 @@ namespace InstallationAssistant.Steps.LaunchSetup
                 try
                 {
                     int step = Convert.ToInt32(temp);
-                    // For example, STEP=7 gives 35 percent; the scale is fixed at 5 per step,
-                    // independent of SetupSteps.
-                    int percent = System.Convert.ToInt32(5.0 * Convert.ToDouble(step));
+                    // For example, STEP=7 of STEPS=20 gives 35 percent; before a STEPS message the
+                    // scale is 5 per step.
+                    int percent = System.Convert.ToInt32((SetupSteps > 0 ? 100.0 / SetupSteps : 5.0) * Convert.ToDouble(step));
                     _worker.ReportProgress(percent);
 
                     // The last step stops and closes the timer that the step before it started.

@@ -30,8 +30,8 @@ namespace InstallationAssistant.Steps.Welcome
 
         public void SetContentFromResource(string ResourceName)
         {
-           System.IO.Stream Content = ResourceAssembly.LoadToStream(ResourceName);
-           richTextBox.LoadFile(Content, RichTextBoxStreamType.RichText);
+           using (System.IO.Stream Content = ResourceAssembly.LoadToStream(ResourceName))
+             richTextBox.LoadFile(Content, RichTextBoxStreamType.RichText);
         }
 
         /// <summary>

@@ -151,6 +151,7 @@ namespace InstallationAssistant.Steps.Welcome
             }
 
             formAgreement.ShowDialog(this);
+            formAgreement.Dispose();
         }
 
         /// <summary>
@@ -168,6 +169,7 @@ namespace InstallationAssistant.Steps.Welcome
             {                
                 FormAgreementInfo formAgreement = new FormAgreementInfo(FormAgreementInfo.ContentSourceType.File, this.LocalPrivacyStatement);
                 formAgreement.ShowDialog(this);
+                formAgreement.Dispose();
             }
         }
                 
