@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
@@ -166,22 +168,26 @@ namespace InstallationAssistant.Tests
             using (new Answerer(form => false))
                 formInitialization.ShowDialog();
             // The language pack comes from a server that answers only once the step has closed.
-            System.Net.Sockets.TcpListener languagePackServer = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            TcpListener languagePackServer = new TcpListener(IPAddress.Loopback, 0);
             languagePackServer.Start();
             formInitialization.downloadSetupResources.AssistantInfo.LanguagePackFile.Location.Server =
-                "http://127.0.0.1:" + ((System.Net.IPEndPoint)languagePackServer.LocalEndpoint).Port + "/langpack_eng.lp";
+                "http://127.0.0.1:" + ((IPEndPoint)languagePackServer.LocalEndpoint).Port + "/langpack_eng.lp";
 
             FormAction._closingSemaphore = new System.Threading.Semaphore(1, 1);
             FormAction formAction = new FormAction { downloadSetupResources = formInitialization.downloadSetupResources };
             File.WriteAllText(Tool.Logging.Log.LogFile, "");
-            using (new Answerer(form => form is FormAction
-                ? (formAction.ActionState == FormAction.ActionStates.LanguagePackDownloading && Answerer.Click(form, "Cancel")) ? true : (bool?)null
-                : false))
+            using (new Answerer(form =>
+            {
+                // Cancel once the language pack download runs; the question gets the default Yes.
+                if (form is FormAction)
+                    return formAction.ActionState == FormAction.ActionStates.LanguagePackDownloading && Answerer.Click(form, "Cancel") ? true : (bool?)null;
+                return false;
+            }))
             {
                 formAction.ShowDialog();
             }
             if (languagePackServer.Pending())
-                using (System.Net.Sockets.TcpClient client = languagePackServer.AcceptTcpClient())
+                using (TcpClient client = languagePackServer.AcceptTcpClient())
                 {
                     byte[] answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Length: 4\r\n\r\nlate");
                     try { client.GetStream().Write(answer, 0, answer.Length); } catch (IOException) { }
