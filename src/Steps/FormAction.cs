@@ -398,7 +398,7 @@ namespace InstallationAssistant.Steps
                 {
                     foreach (Information.AssistantInfo.TextInfo textInfo in e.PictureInfo.Texts)
                     {
-                        using (Font font = new Font(pictureBoxAD.Parent.Font.FontFamily, (float)textInfo.FontSize))
+                        using (Font font = new Font(pictureBoxAD.Parent.Font.FontFamily, textInfo.FontSize))
                         using (SolidBrush brush = new SolidBrush(textInfo.Color))
                         {
                             WriteADText(textInfo.Text, image, brush, font, textInfo.X, textInfo.Y);
@@ -429,7 +429,7 @@ namespace InstallationAssistant.Steps
                 using (Font font = new Font(pictureBoxAD.Parent.Font.FontFamily, 30f))
                 using (SolidBrush brush = new SolidBrush(ColorTranslator.FromHtml("#871799")))
                 {
-                    WriteADText(Properties.Resources.String_ADDefault_Line1, pictureBoxAD.Image, brush, font, -1F, Convert.ToSingle(120));
+                    WriteADText(Properties.Resources.String_ADDefault_Line1, pictureBoxAD.Image, brush, font, -1F, 120F);
                 }
             }
             catch
@@ -790,7 +790,7 @@ namespace InstallationAssistant.Steps
                 Log.WriteInfo("FormAction.LaunchReady Finished (User cancelled)");
                 ActionState = ActionStates.Cancelled;
             }
-            // Bármilyen, a fentitektől eltérő visszatérési kód esetén.
+            // Any return code other than the ones above.
             else
             {
                 Log.WriteInfo("FormAction.LaunchReady No");
@@ -1037,8 +1037,8 @@ namespace InstallationAssistant.Steps
 
         private void SetupStep(int percentage, string text, int block)
         {
-            double min = (double)0;
-            double max = (double)100;
+            double min = 0;
+            double max = 100;
 
             if (SelectedInstallMode == Program.InstallMode.Custom)
             {
@@ -1075,28 +1075,28 @@ namespace InstallationAssistant.Steps
                 else if (block == 3)
                 {
                     min = 50;
-                    max = 55.00000000000001;
+                    max = 55;
                 }
                 else if (block == 4)
                 {
-                    min = 55.00000000000001;
+                    min = 55;
                     max = 100;
                 }
                 else
                 { return; }
             }
 
-            double maximumpercentage = (max - min) / 100;
-            double va = min + maximumpercentage * percentage;
+            double blockShare = (max - min) / 100;
+            double progress = min + blockShare * percentage;
 
-            if (va > 100)
-            { va = 100; }
+            if (progress > 100)
+            { progress = 100; }
 
-            if (va < 0)
-            { va = 0; }
+            if (progress < 0)
+            { progress = 0; }
 
-            progressWithText.Value = (int)Convert.ToInt32(va);
-            progressWithText.Information = string.Format("{0}   {1}%", text, Convert.ToInt32(va), percentage);
+            progressWithText.Value = Convert.ToInt32(progress);
+            progressWithText.Information = string.Format("{0}   {1}%", text, Convert.ToInt32(progress), percentage);
         }
         #endregion --- Progress bar refresh ---
 
