@@ -65,7 +65,7 @@ namespace InstallationAssistant.Steps.Download
         /// Set once when the object is created, so every file of one run lands in the same folder,
         /// and a new instance uses a different folder.
         /// </summary>
-        public String TEMP_GUID = "{" + String.Format("{0}", Guid.NewGuid().ToString().ToUpper()) + "}";
+        public String TEMP_GUID = "{" + Guid.NewGuid().ToString().ToUpper() + "}";
 
         /// <summary>
         /// Filled by the Get* parsers, and read by DownloadAgreements for the agreement URLs.
@@ -167,10 +167,6 @@ namespace InstallationAssistant.Steps.Download
 
         public void Start()
         {
-            // This value is not used further in Start. Each parser works out the OS language again
-            // for its own matching.
-            String lang = Language.Convert.ToString(Language.OSLanguage);
-
             _worker.WorkerReportsProgress = true;
             // BackgroundWorker raises ProgressChanged through the synchronization context that was
             // current when RunWorkerAsync was called. Starting from the UI thread therefore lets
@@ -473,7 +469,6 @@ namespace InstallationAssistant.Steps.Download
             this.State.InfoFileDownloaded = true;
                        
             // Parsing the file...
-            String lang = Language.Convert.ToString(Language.OSLanguage);
             if (File.Exists(this.XmlInfo_Local))
             {
                 Log.WriteInfo("The setup information file was downloaded.");
