@@ -164,7 +164,7 @@ namespace InstallationAssistant.Steps.LaunchSetup
                   }//if; wait
                   autorunProc.Dispose();
             }//try
-	          catch
+            catch
             {
               // Any failure, such as Process.Start throwing, disconnects the pipe and reports
               // Error with the run marked as cancelled.
@@ -241,7 +241,7 @@ namespace InstallationAssistant.Steps.LaunchSetup
 
                 try
                 {
-                    SetupSteps = System.Convert.ToInt32(temp);
+                    SetupSteps = Convert.ToInt32(temp);
                     _worker.ReportProgress(0);
                 }
                 catch { }//DynamicPipeMessage
@@ -255,7 +255,7 @@ namespace InstallationAssistant.Steps.LaunchSetup
                     int step = Convert.ToInt32(temp);
                     // For example, STEP=7 of STEPS=20 gives 35 percent; before a STEPS message the
                     // scale is 5 per step.
-                    int percent = System.Convert.ToInt32((SetupSteps > 0 ? 100.0 / SetupSteps : 5.0) * Convert.ToDouble(step));
+                    int percent = Convert.ToInt32((SetupSteps > 0 ? 100.0 / SetupSteps : 5.0) * step);
                     _worker.ReportProgress(percent);
 
                     // The last step stops and closes the timer that the step before it started.
