@@ -78,7 +78,7 @@ namespace InstallationAssistant.Tool
         /// <returns></returns>
         public static float GetDisplayScale(Graphics graphics)
         {
-            float scale = 96.0f / 96.0f;
+            float scale = 1.0f;
 
             if (graphics != null)
                 scale = graphics.DpiX / 96.0f;

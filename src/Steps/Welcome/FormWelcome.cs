@@ -201,17 +201,17 @@ namespace InstallationAssistant.Steps.Welcome
         /// </summary>
         private void panelExpress_BackColorChanged(object sender, EventArgs e)
         {
-            foreach (object ctl in this.panelExpress.Controls)
+            foreach (Control ctl in this.panelExpress.Controls)
             {
-                ((Control)ctl).BackColor = this.panelExpress.BackColor;
+                ctl.BackColor = this.panelExpress.BackColor;
             }
         }
 
         private void panelCustom_BackColorChanged(object sender, EventArgs e)
         {
-            foreach (object ctl in this.panelCustom.Controls)
+            foreach (Control ctl in this.panelCustom.Controls)
             {
-                ((Control)ctl).BackColor = this.panelCustom.BackColor;
+                ctl.BackColor = this.panelCustom.BackColor;
             }
         }
                 
